@@ -16,5 +16,10 @@ namespace XSLTConvertor.Extension
             // The uri is stored unchecked, so null or empty passes through.
             namespaceUri = uri;
         }
+
+        public string NamespaceUri
+        {
+            get { return namespaceUri; }
+        }
     }
 }
