@@ -12,7 +12,7 @@ using XSLTConvertor.Extension;
 
 public static class Program
 {
-    public static void Convert<a,b>(a xsl, b xml, string output, string option, bool debug)
+    public static bool Convert<a,b>(a xsl, b xml, string output, string option, bool debug)
     {
         var result = new StringBuilder();
         var outputEncoding = Encoding.UTF8;
@@ -42,6 +42,7 @@ public static class Program
                 //<xsl:message terminate="yes">使わなければ、基本エラー発生しないはず。
                 Console.Out.WriteLine("XSLT変換エラー");
                 PrintValue(ex);
+                return false;
             }
 
             if (0 < result.Length)
@@ -50,6 +51,7 @@ public static class Program
                 File.WriteAllText(output, result.ToString(), outputEncoding);
             }
             else {}
+            return 0 < result.Length;
         }
         finally
         {
@@ -163,8 +165,7 @@ public static class Program
         {
             try
             {
-                Convert(xsl, xml, output, option, isDebug);
-                if (File.Exists(output))
+                if (Convert(xsl, xml, output, option, isDebug))
                     Console.Out.WriteLine("create complete!!");
             }
             catch (Exception e)
