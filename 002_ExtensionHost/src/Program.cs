@@ -12,10 +12,9 @@ using XSLTConvertor.Extension;
 
 public static class Program
 {
-    public static bool Convert<a,b>(a xsl, b xml, string output, string option, bool debug)
+    public static bool Convert(string xsl, string xml, string output, string option, bool debug)
     {
         var result = new StringBuilder();
-        var outputEncoding = Encoding.UTF8;
 
         var xmlWriterSettings = new XmlWriterSettings();
         xmlWriterSettings.ConformanceLevel = ConformanceLevel.Auto;
@@ -27,10 +26,10 @@ public static class Program
         XmlReader xmlReader = null;
         try
         {
-            xmlReader = XmlReader.Create((string)(object)xml);
+            xmlReader = XmlReader.Create(xml);
 
             var xsltSettings = new XsltSettings(true, true);
-            transform.Load((string)(object)xsl, xsltSettings, new XmlUrlResolver());
+            transform.Load(xsl, xsltSettings, new XmlUrlResolver());
             try
             {
                 var evidence = Assembly.GetExecutingAssembly().Evidence;
@@ -47,10 +46,8 @@ public static class Program
 
             if (0 < result.Length)
             {
-                outputEncoding = transform.OutputSettings.Encoding;
-                File.WriteAllText(output, result.ToString(), outputEncoding);
+                File.WriteAllText(output, result.ToString(), transform.OutputSettings.Encoding);
             }
-            else {}
             return 0 < result.Length;
         }
         finally
@@ -102,7 +99,6 @@ public static class Program
     public static Tuple<string, string, string, string, bool> GetParameter()
     {
         var args = ListModule.OfArray(Environment.GetCommandLineArgs());
-        var argLength = args.Length;
         
         var option = "";
         var isDebug = false;
@@ -114,13 +110,11 @@ public static class Program
                 isDebug = true;
             else option = args[4].Trim('"');
         }
-        else {}
 
         if (5 < args.Length)
         {
             isDebug = string.Equals(args[5], "/d");
         }
-        else {}
 
         if (args.Length < 4)
         {
@@ -130,7 +124,6 @@ public static class Program
 
             return new Tuple<string, string, string, string,bool>("", "", "", "", true);
         }
-        else {}
 
         var xsl = args[1].Trim('"');
         var xml = args[2].Trim('"');
@@ -159,7 +152,6 @@ public static class Program
             Console.Out.WriteLine("output=\"" + output + "\"");
             Console.Out.WriteLine("option=\"" + option + "\"");
         }
-        else {}
 
         if (!String.IsNullOrEmpty(xsl))
         {
