@@ -37,7 +37,6 @@ namespace XSLTConvertor.Extension
 	                {
 		                args.AddParam(argsPair[0], "", argsPair[1]);
 	                }
-	                else {}
             };
 
             if (option.StartsWith("[") && option.EndsWith("]") && 
@@ -46,7 +45,6 @@ namespace XSLTConvertor.Extension
                 foreach (var a in option.Trim('[').Trim(']').Split(';'))
                     setExtensionArgument(a);
             }
-            else {}
 
             return args;
         }
@@ -60,7 +58,6 @@ namespace XSLTConvertor.Extension
 		                var format = new PrintfFormat<FSharpFunc<string, FSharpFunc<object, Unit>>, TextWriter, Unit, Unit, Tuple<string, object>>("AddExtensionObject: %s, %A");
 		                PrintfModule.PrintFormatLineToTextWriter(Console.Out, format).Invoke(e.Item1).Invoke(e.Item2);
 	                }
-	                else {}
 
                 args.AddExtensionObject(e.Item1, e.Item2);
             };
@@ -76,15 +73,14 @@ namespace XSLTConvertor.Extension
             if (path.EndsWith("XSLTConvertor.Extension.dll"))
                 return FSharpList<Tuple<string,object>>.Empty;
 
-            Func<Type, Tuple<string, object>> pair = d =>
+            Func<Type, Tuple<string, object>> pair = type =>
                 {
-                    var attributes = d.GetCustomAttributes(typeof (ExtensionAttribute), true);
+                    var attributes = type.GetCustomAttributes(typeof (ExtensionAttribute), true);
                     if (null != attributes && 0 < attributes.Length)
                     {
                         var ns = ((ExtensionAttribute) (attributes[0])).NamespaceUri;
-                        return new Tuple<string,object>(ns, Activator.CreateInstance(d));
+                        return new Tuple<string,object>(ns, Activator.CreateInstance(type));
                     }
-                    else {}
 
                     return new Tuple<string, object>("", null);
                 };
@@ -94,13 +90,13 @@ namespace XSLTConvertor.Extension
                 var assembly = Assembly.LoadFile(path);
 
                 //C#specific code
-                var types = assembly.GetExportedTypes()
-                    .Where(d => d.IsClass)
+                var extensions = assembly.GetExportedTypes()
+                    .Where(type => type.IsClass)
                     .Select(pair)
-                    .Where(d => !string.IsNullOrEmpty(d.Item1))
-                    .ToList();
+                    .Where(extension => !string.IsNullOrEmpty(extension.Item1))
+                    .ToArray();
 
-                return ListModule.OfArray(types.ToArray());
+                return ListModule.OfArray(extensions);
             }
             catch (Exception)
             {
