@@ -44,10 +44,7 @@ namespace TextFormatting
                 // Empty pieces are passed through; indexing them would throw.
                 if (a.Length == 0)
                     return a;
-                char b = a[0];
-                string d = b.ToString().ToUpper();
-                int l = a.Length - 1;
-                return d + a.Substring(1, l - 1 + 1);
+                return a[0].ToString().ToUpper() + a.Substring(1);
             }
         }
     }

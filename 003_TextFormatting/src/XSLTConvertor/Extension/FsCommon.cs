@@ -36,10 +36,7 @@ namespace XSLTConvertor.Extension
             string proper = this.Proper(text);
             if (string.IsNullOrEmpty(proper))
                 return proper;
-            char a = proper[0];
-            string b = a.ToString().ToLower();
-            int l = proper.Length - 1;
-            return b + proper.Substring(1, l-1+1);
+            return proper[0].ToString().ToLower() + proper.Substring(1);
         }
         
         /// <summary>
@@ -59,7 +56,7 @@ namespace XSLTConvertor.Extension
                 case "TIMESTAMP":
                     return "Timestamp";
                 case "NUMBER":
-                    if (size <= (decimal)7)
+                    if (size <= 7)
                     {
                         return "Integer";
                     }
